@@ -213,10 +213,10 @@ namespace CoscomV4_Tutorial
 
         void MyService_ControlAllowedChanged(byte newValue)
         {
-            // A value of 0 is shown as "Allowed" below. The timer starts only when control is
-            // allowed and it is not already running. Every other case stops it, so the failsafe
-            // reset is sent only while this client holds control.
-            if (newValue == 0 && !FailsafeTimer.Enabled)
+            // A value of 0 is shown as "Allowed" below. The timer runs whenever control is
+            // allowed (Start leaves a running timer running). Every other value stops it, so the
+            // failsafe reset is sent only while this client holds control.
+            if (newValue == 0)
             {
                 FailsafeTimer.Start();
                 this.Dispatcher.Invoke(new SetControlText(DelegateImplementation), new object[] { FailsafeActive, "Yes" });
