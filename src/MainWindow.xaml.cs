@@ -180,6 +180,14 @@ namespace CoscomV4_Tutorial
             }
             catch (Exception Ex)
             {
+                // A device that connected before a later step failed is disposed, so its port is
+                // closed again and the next connect on it can succeed.
+                if (MyDevice != null)
+                {
+                    MyDevice.DisposeDevice();
+                    MyDevice = null;
+                    MyService = null;
+                }
                 // when getting from a different thread so the main contorls are no longer control we 
                 // must use invoke as well. The Call here will be done in the main GUI tread again
                 this.Dispatcher.Invoke(new SetControlEnabled(SetControlEnabledImplementation), new object[] { this.Connect, true });
@@ -203,6 +211,10 @@ namespace CoscomV4_Tutorial
                 MyDevice.DisposeDevice();
                 MyDevice = null;
                 MyService = null;
+                // Control ends with the connection, so the failsafe reset stops until control is
+                // allowed again.
+                FailsafeTimer.Stop();
+                FailsafeActive.Text = "No";
             }
             Connect.IsEnabled = true;
             gbControl.IsEnabled = false;
