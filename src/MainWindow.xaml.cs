@@ -152,9 +152,9 @@ namespace CoscomV4_Tutorial
                 // setting the GUI Text Must be done using the main thread
                 // We use here one method for all texts with the main control
                 // in parameter
-                this.Dispatcher.Invoke(new SetControlText(DelegateImplementation), new object[] { this.DeviceType, deviceType });
-                this.Dispatcher.Invoke(new SetControlText(DelegateImplementation), new object[] { this.Serial, serNo });
-                this.Dispatcher.Invoke(new SetControlText(DelegateImplementation), new object[] { this.Firmware, firmware });
+                this.Dispatcher.Invoke(new SetControlText(SetControlTextImplementation), new object[] { this.DeviceType, deviceType });
+                this.Dispatcher.Invoke(new SetControlText(SetControlTextImplementation), new object[] { this.Serial, serNo });
+                this.Dispatcher.Invoke(new SetControlText(SetControlTextImplementation), new object[] { this.Firmware, firmware });
                 // check here if connected device was really an MCU5 or MCU6 treadmill
                 if (deviceType.Contains("MCU5") == false &&
                     deviceType.Contains("MCU6") == false)
@@ -231,33 +231,33 @@ namespace CoscomV4_Tutorial
             if (newValue == 0)
             {
                 FailsafeTimer.Start();
-                this.Dispatcher.Invoke(new SetControlText(DelegateImplementation), new object[] { FailsafeActive, "Yes" });
+                this.Dispatcher.Invoke(new SetControlText(SetControlTextImplementation), new object[] { FailsafeActive, "Yes" });
             }
             else
             {
                 FailsafeTimer.Stop();
-                this.Dispatcher.Invoke(new SetControlText(DelegateImplementation), new object[] { FailsafeActive, "No" });
+                this.Dispatcher.Invoke(new SetControlText(SetControlTextImplementation), new object[] { FailsafeActive, "No" });
             }
 
             // 0 shows as "Allowed", 1 as "pending", and any other byte as "not allowed".
-            this.Dispatcher.Invoke(new SetControlText(DelegateImplementation),new object[]{ControlAllowed,
+            this.Dispatcher.Invoke(new SetControlText(SetControlTextImplementation),new object[]{ControlAllowed,
                     (newValue==0 ? "Allowed" :(newValue == 1 ? "pending" : "not allowed"))});
         }
         void MyService_ActualSpeedChanged(double newValue)
         {
             // "N2" uses the current culture with two decimals; under en-US, 3.456 shows as "3.46".
             // This can differ from the "." format that ifo uses for input.
-            this.Dispatcher.Invoke(new SetControlText(DelegateImplementation), new object[] { ActualSpeed, newValue.ToString("N2") });
+            this.Dispatcher.Invoke(new SetControlText(SetControlTextImplementation), new object[] { ActualSpeed, newValue.ToString("N2") });
         }
         void MyService_ActualElevationChanged(double newValue)
         {
-            this.Dispatcher.Invoke(new SetControlText(DelegateImplementation), new object[] { ActualElevation, newValue.ToString("N2") });
+            this.Dispatcher.Invoke(new SetControlText(SetControlTextImplementation), new object[] { ActualElevation, newValue.ToString("N2") });
         }
         /// <summary>
         /// These delegate types let one method serve every control through Dispatcher.Invoke.
         /// </summary>
         private delegate void SetControlText(TextBox c, string text);
-        private void DelegateImplementation(TextBox c, String text)
+        private void SetControlTextImplementation(TextBox c, String text)
         {
             c.Text = text;
         }
