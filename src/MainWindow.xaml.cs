@@ -122,12 +122,12 @@ namespace CoscomV4_Tutorial
             // Connect is disabled so a second connect thread cannot start while this one runs.
             // Every failed path below enables it again.
             Connect.IsEnabled = false;
-            Thread tConnect = new Thread(ConnectInTread);
+            Thread tConnect = new Thread(ConnectInThread);
             // The port name is read here on the UI thread, because the worker thread must not read
             // controls.
             tConnect.Start(AvailablePorts.Text);
         }
-        private void ConnectInTread(object args)
+        private void ConnectInThread(object args)
         {
             try
             {
