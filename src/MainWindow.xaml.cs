@@ -46,8 +46,8 @@ namespace CoscomV4_Tutorial
             // Input is parsed with a fixed format rather than the OS culture, so "1.5" parses on
             // every machine. With no group separator, "1,5" or "1,000" throws, and the error is
             // shown in the catch.
-            ifo.NumberDecimalSeparator = ".";
-            ifo.NumberGroupSeparator = "";
+            InputNumberFormat.NumberDecimalSeparator = ".";
+            InputNumberFormat.NumberGroupSeparator = "";
         }
 
         void FailsafeTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -70,7 +70,7 @@ namespace CoscomV4_Tutorial
         /// This is shared and static, so the same parse format applies to every instance. It is set
         /// up in the constructor.
         /// </summary>
-        public static NumberFormatInfo ifo = new NumberFormatInfo();
+        public static NumberFormatInfo InputNumberFormat = new NumberFormatInfo();
         /// <summary>
         /// the user clicked on set speed button
         /// try to get the target speed value from the GUI textbox and
@@ -87,7 +87,7 @@ namespace CoscomV4_Tutorial
                 try
                 {
 
-                    MyService.SetSpeed(double.Parse(TargetSpeed.Text, ifo), 0.2);
+                    MyService.SetSpeed(double.Parse(TargetSpeed.Text, InputNumberFormat), 0.2);
                 }
                 catch (Exception E)
                 {
@@ -102,7 +102,7 @@ namespace CoscomV4_Tutorial
                 try
                 {
 
-                    MyService.SetElevation(double.Parse(TargetElevation.Text, ifo));
+                    MyService.SetElevation(double.Parse(TargetElevation.Text, InputNumberFormat));
                 }
                 catch (Exception E)
                 {
@@ -246,7 +246,7 @@ namespace CoscomV4_Tutorial
         void MyService_ActualSpeedChanged(double newValue)
         {
             // "N2" uses the current culture with two decimals; under en-US, 3.456 shows as "3.46".
-            // This can differ from the "." format that ifo uses for input.
+            // This can differ from the "." format that InputNumberFormat uses for input.
             this.Dispatcher.Invoke(new SetControlText(SetControlTextImplementation), new object[] { ActualSpeed, newValue.ToString("N2") });
         }
         void MyService_ActualElevationChanged(double newValue)
